@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace PrintService
 {
-    public class ByteArrayRocks
+    public static class ByteArrayRocks
     {
 
         static readonly int[] Empty = new int[0];
@@ -11,7 +11,7 @@ namespace PrintService
         /// Returns every start offset where candidate occurs, overlapping matches included; null,
         /// empty or over-long input gives the shared empty array, never null.
         /// </summary>
-        public static int[] Locate(byte[] self, byte[] candidate)
+        public static int[] Locate(this byte[] self, byte[] candidate)
         {
             if (IsEmptyLocate(self, candidate))
                 return Empty;
