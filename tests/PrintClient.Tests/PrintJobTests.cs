@@ -1,6 +1,11 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Text;
+using System.Threading;
+using PrintClient.lib;
 using PrintService;
+using WindowEnvironment;
 using Xunit;
 
 // The tests share the config folder, the UI culture and port 9100, so they run one at a time.
@@ -79,6 +84,34 @@ namespace PrintClient.Tests
             Assert.Same(header, workFlow.ReplaceDocumentNameBuffer(header, "New Name", out foundName));
             Assert.False(foundLogin);
             Assert.False(foundName);
+        }
+
+        [Fact]
+        public void DocumentNameComesFromTheJobWhateverTheStreamPosition()
+        {
+            var spool = new MemoryStream(Encoding.ASCII.GetBytes(Job));
+            spool.Seek(0, SeekOrigin.End);
+
+            Assert.Equal("Old Name", PrinterHelper.GetDocumentNameFromSpool(spool));
+            Assert.Equal("", PrinterHelper.GetDocumentNameFromSpool(new MemoryStream(Encoding.ASCII.GetBytes("@PJL JOB\n"))));
+        }
+
+        [Fact]
+        public void LocalizeFollowsTheUICulture()
+        {
+            CultureInfo before = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Equal("Error", LocalizeHelper.Localize("Error"));
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("zh-HK");
+                Assert.Equal("錯誤", LocalizeHelper.Localize("Error"));
+                Assert.Null(LocalizeHelper.Localize("NoSuchKey"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = before;
+            }
         }
     }
 }

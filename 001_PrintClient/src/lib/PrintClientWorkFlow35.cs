@@ -26,7 +26,12 @@ namespace PrintClient.lib {
         }
         
         public override void RunWorkFlow(PrintService.PrintClientWorkFlow.SuccessAction action) {
-            base.RunWorkFlow(action);
+            // The upload's result takes the loading overlay away before the action runs, so a
+            // failed upload leaves the window free to correct and resubmit.
+            base.RunWorkFlow(result => {
+                WPFVisualHelper.InvokeIfRequired(BaseElement, removeLoadingAdorner);
+                action(result);
+            });
         }
         
         public override void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
