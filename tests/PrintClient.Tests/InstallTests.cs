@@ -84,19 +84,17 @@ namespace PrintClient.Tests
         [Fact]
         public void PrintConfigReadsBackStoredValuesAndDefaults()
         {
-            var config = new PrintConfig(new NameValueCollection { { "ConfigFolder", "TelbeLioPrintQueue" } });
+            Assert.Empty(installed.GetHostNames());
+            Assert.Equal("en-US", installed.GetLanguage());
+            Assert.Equal("", installed.GetCustomMessage());
 
-            Assert.Empty(config.GetHostNames());
-            Assert.Equal("en-US", config.GetLanguage());
-            Assert.Equal("", config.GetCustomMessage());
+            installed.UpdateSiteLocations("siteA,siteB");
+            installed.UpdateLanguage("zh-HK");
+            installed.WriteCustomMessage("Collect jobs at the front desk");
 
-            config.UpdateSiteLocations("siteA,siteB");
-            config.UpdateLanguage("zh-HK");
-            config.WriteCustomMessage("Collect jobs at the front desk");
-
-            Assert.Equal(new[] { "siteA", "siteB" }, config.GetHostNames().Select(site => site.Name));
-            Assert.Equal("zh-HK", config.GetLanguage());
-            Assert.Equal("Collect jobs at the front desk", config.GetCustomMessage());
+            Assert.Equal(new[] { "siteA", "siteB" }, installed.GetHostNames().Select(site => site.Name));
+            Assert.Equal("zh-HK", installed.GetLanguage());
+            Assert.Equal("Collect jobs at the front desk", installed.GetCustomMessage());
         }
     }
 }

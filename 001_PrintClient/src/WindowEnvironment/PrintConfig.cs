@@ -41,7 +41,8 @@ namespace WindowEnvironment
 
         private string ReadValue(string name, string defaultValue)
         {
-            return File.Exists(ValuePath(name)) ? File.ReadAllText(ValuePath(name)) : defaultValue;
+            string path = ValuePath(name);
+            return File.Exists(path) ? File.ReadAllText(path) : defaultValue;
         }
 
         private void WriteValue(string name, string value)
