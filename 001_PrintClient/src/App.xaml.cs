@@ -48,7 +48,7 @@ namespace PrintClient
         {
             logger.Error(e.ExceptionObject);
             System.Windows.MessageBox.Show("UnhandledException :" + e.ExceptionObject);
-            Shutdown();
+            Dispatcher.BeginInvoke(new Action(Shutdown));
         }
 
         private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)

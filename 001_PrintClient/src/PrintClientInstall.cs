@@ -91,6 +91,7 @@ namespace PrintClient
 
                 Process proc = Process.Start(sInfo);
                 proc.WaitForExit();
+                proc.Dispose();
             }
              
 
@@ -132,11 +133,13 @@ namespace PrintClient
                
                 Process proc = Process.Start(filename);
                 proc.WaitForExit();
+                proc.Dispose();
 
                 filename = Path.Combine(directory, "cleanup.bat");
 
                 proc = Process.Start(filename);
                 proc.WaitForExit();
+                proc.Dispose();
 
 
             }
