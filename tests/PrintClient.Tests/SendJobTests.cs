@@ -86,6 +86,7 @@ namespace PrintClient.Tests
                 string fileHeader = "Content-Disposition: form-data; name=\"printFile\"; filename=\"Doc 1\"\r\nContent-Type: application/octet-stream\r\n\r\n";
                 Assert.True(body.IndexOf("name=\"LoginName\";\r\n\r\nalice") < body.IndexOf("name=\"Password\";\r\n\r\n1234"));
                 Assert.True(body.IndexOf("name=\"FileType\";\r\n\r\nS") < body.IndexOf(fileHeader));
+                Assert.EndsWith("\r\n--" + boundary + "--\r\n", body);
                 int start = body.IndexOf(fileHeader) + fileHeader.Length;
                 int end = body.LastIndexOf("\r\n--" + boundary);
                 var unpacked = new MemoryStream();

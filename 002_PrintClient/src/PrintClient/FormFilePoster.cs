@@ -156,7 +156,9 @@ namespace PrintClient
             // The file part's content is gzip-compressed even though its header says
             // application/octet-stream; the server must expect gzip.
             GZipStream(file, dataStream);
-            dataStream.Write(boundarybytes, 0, boundarybytes.Length);
+            // The file part is the last one, so it ends with the closing boundary.
+            byte[] closingBoundaryBytes = Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+            dataStream.Write(closingBoundaryBytes, 0, closingBoundaryBytes.Length);
             
         }
 

@@ -235,6 +235,7 @@ namespace PrintService
                     var bufferReadLength = 0;
 
                     bool isFoundUsernameBtyeArray = false;
+                    bool isFoundDocumentName = false;
 
                     // Rewinds to the start, so the stream must be seekable.
                     mStream.Seek(0, SeekOrigin.Begin);
@@ -244,9 +245,9 @@ namespace PrintService
                         logger.Debug("bufferReadLength=" + bufferReadLength);
                         if (bufferReadLength == 0) break;
 
-                        // Once the splice calls report a match, later chunks are sent exactly as
-                        // read.
-                        if (isFoundUsernameBtyeArray)
+                        // Once both splice calls have reported a match, later chunks are sent
+                        // exactly as read.
+                        if (isFoundUsernameBtyeArray && isFoundDocumentName)
                         {
                             clientSocket.Send(buffer, 0, bufferReadLength, SocketFlags.None);
                         }
@@ -261,8 +262,8 @@ namespace PrintService
                             }
                             // The username lines go in first; the document-name search then runs
                             // on the already enlarged buffer.
-                            var buffer2 = AddUsernamePasswordToBuffer(newBuff, LoginName, encodedPass, out isFoundUsernameBtyeArray);
-                            var buffer3 = ReplaceDocumentNameBuffer(buffer2, DocumentName, out isFoundUsernameBtyeArray);
+                            var buffer2 = isFoundUsernameBtyeArray ? newBuff : AddUsernamePasswordToBuffer(newBuff, LoginName, encodedPass, out isFoundUsernameBtyeArray);
+                            var buffer3 = isFoundDocumentName ? buffer2 : ReplaceDocumentNameBuffer(buffer2, DocumentName, out isFoundDocumentName);
                             clientSocket.Send(buffer3, 0, buffer3.Length, SocketFlags.None);
                             if (fileStream != null)
                             {
@@ -363,6 +364,8 @@ namespace PrintService
                 // The search starts past the 24-byte prefix, so a quote inside the prefix is never
                 // matched.
                 int indexNextDoubleQuote = new List<byte>(buffer).IndexOf(System.Text.Encoding.ASCII.GetBytes("\"")[0], indexSearchTextStarted + searchTextBuffer.Length);
+                // With the closing quote not in this chunk, the chunk is returned unchanged.
+                if (indexNextDoubleQuote < 0) return buffer;
                 // A prefix at 200 puts the old name at 224; with the quote at 240, bytes 224 to
                 // 239 are replaced.
                 int indexFirtPartStarted = indexSearchTextStarted + searchTextBuffer.Length;
