@@ -95,9 +95,9 @@ namespace PrintClient
 
                 WebResponse webresp = webre.GetResponse();
                 string responseData = "";
-                using (Stream respoataStream = webresp.GetResponseStream())
+                using (Stream responseStream = webresp.GetResponseStream())
                 {
-                    StreamReader reader = new StreamReader(respoataStream);
+                    StreamReader reader = new StreamReader(responseStream);
                     responseData = reader.ReadToEnd();
                 }
 

@@ -44,17 +44,17 @@ namespace PrintClient
 
 
 
-            var s8 = Context.Parameters["PostFileTimeout"];
-            if (!string.IsNullOrEmpty(s8))
+            var postFileTimeoutStr = Context.Parameters["PostFileTimeout"];
+            if (!string.IsNullOrEmpty(postFileTimeoutStr))
             {
                 // Non-numeric text makes Convert throw, which fails the install.
-                PostFileTimeout = Convert.ToInt32(s8);
+                PostFileTimeout = Convert.ToInt32(postFileTimeoutStr);
             }
 
-            var s9 = Context.Parameters["MaxFileSize"];
-            if (!string.IsNullOrEmpty(s9))
+            var maxFileSizeStr = Context.Parameters["MaxFileSize"];
+            if (!string.IsNullOrEmpty(maxFileSizeStr))
             {
-                MaxFileSize = Convert.ToInt64(s9);
+                MaxFileSize = Convert.ToInt64(maxFileSizeStr);
             }
 
             // Set printer selectable parameter.

@@ -79,11 +79,11 @@ namespace PrintService
             set { _BaseLoc = value; }
         }
 
-        public PrintClientWorkFlow(string username, string password, string documnetName, Stream file, string baseLoc, ResourceManager manager)
+        public PrintClientWorkFlow(string username, string password, string documentName, Stream file, string baseLoc, ResourceManager manager)
         {
             LoginName = username;
             Password = password;
-            DocumentName = documnetName;
+            DocumentName = documentName;
             mStream = file;
             this.manager = manager;
             BaseLocation = baseLoc;
@@ -234,7 +234,7 @@ namespace PrintService
                     var offSet = 0;
                     var bufferReadLength = 0;
 
-                    bool isFoundUsernameBtyeArray = false;
+                    bool isFoundUsernameByteArray = false;
                     bool isFoundDocumentName = false;
 
                     // Rewinds to the start, so the stream must be seekable.
@@ -247,7 +247,7 @@ namespace PrintService
 
                         // Once both splice calls have reported a match, later chunks are sent
                         // exactly as read.
-                        if (isFoundUsernameBtyeArray && isFoundDocumentName)
+                        if (isFoundUsernameByteArray && isFoundDocumentName)
                         {
                             clientSocket.Send(buffer, 0, bufferReadLength, SocketFlags.None);
                         }
@@ -262,12 +262,12 @@ namespace PrintService
                             }
                             // The username lines go in first; the document-name search then runs
                             // on the already enlarged buffer.
-                            var buffer2 = isFoundUsernameBtyeArray ? newBuff : AddUsernamePasswordToBuffer(newBuff, LoginName, encodedPass, out isFoundUsernameBtyeArray);
-                            var buffer3 = isFoundDocumentName ? buffer2 : ReplaceDocumentNameBuffer(buffer2, DocumentName, out isFoundDocumentName);
-                            clientSocket.Send(buffer3, 0, buffer3.Length, SocketFlags.None);
+                            var withLogin = isFoundUsernameByteArray ? newBuff : AddUsernamePasswordToBuffer(newBuff, LoginName, encodedPass, out isFoundUsernameByteArray);
+                            var withDocumentName = isFoundDocumentName ? withLogin : ReplaceDocumentNameBuffer(withLogin, DocumentName, out isFoundDocumentName);
+                            clientSocket.Send(withDocumentName, 0, withDocumentName.Length, SocketFlags.None);
                             if (fileStream != null)
                             {
-                                fileStream.Write(buffer3, 0, buffer3.Length);
+                                fileStream.Write(withDocumentName, 0, withDocumentName.Length);
                             }
 
                         }
@@ -368,11 +368,11 @@ namespace PrintService
                 if (indexNextDoubleQuote < 0) return buffer;
                 // A prefix at 200 puts the old name at 224; with the quote at 240, bytes 224 to
                 // 239 are replaced.
-                int indexFirtPartStarted = indexSearchTextStarted + searchTextBuffer.Length;
+                int indexFirstPartStarted = indexSearchTextStarted + searchTextBuffer.Length;
                 List<byte> newBuffer = new List<byte>();
 
                 //Start First part
-                for (int i = 0; i < indexFirtPartStarted; i++)
+                for (int i = 0; i < indexFirstPartStarted; i++)
                 {
                     newBuffer.Add(buffer[i]);
                 }

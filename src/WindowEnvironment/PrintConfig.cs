@@ -107,7 +107,7 @@ namespace WindowEnvironment
             return File.ReadAllText(ValuePath("PrinterName"));
         }
 
-        public string PrintClientSerivceEndPoint(string siteLocation)
+        public string PrintClientServiceEndPoint(string siteLocation)
         {
             return string.Format(settings["PrintClientServiceEndPoint"], siteLocation);
         }

@@ -16,7 +16,7 @@ namespace PrintClient.lib
         public PrintClientService(String endpoint)
         {
             PrintConfig config = new PrintConfig();
-            ServiceEndPoint = config.PrintClientSerivceEndPoint(endpoint);
+            ServiceEndPoint = config.PrintClientServiceEndPoint(endpoint);
         }
 
         private string baseLocation;

@@ -16,11 +16,11 @@ namespace PrintClient.lib {
         public PrintClientWorkFlow35(
                     string username, 
                     string password, 
-                    string documnetName, 
+                    string documentName, 
                     Stream File, 
                     string baseLoc, 
                     ResourceManager manager,
-                    UIElement element) : base(username, password, documnetName, File, baseLoc, manager) {
+                    UIElement element) : base(username, password, documentName, File, baseLoc, manager) {
             // The loading overlay is attached to this element during uploads.
             BaseElement = element;
         }
