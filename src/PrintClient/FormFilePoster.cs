@@ -138,11 +138,11 @@ namespace PrintClient
             using (GZipStream gzipStream = new GZipStream(toStream, CompressionMode.Compress, true))
             {
                 byte[] bytCompress = new byte[1024];
-                int intSize = fromStream.Read(bytCompress, 0, 1024);
+                int intSize = fromStream.Read(bytCompress, 0, bytCompress.Length);
                 while (intSize > 0)
                 {
                     gzipStream.Write(bytCompress, 0, intSize);
-                    intSize = fromStream.Read(bytCompress, 0, 1024);
+                    intSize = fromStream.Read(bytCompress, 0, bytCompress.Length);
                 }
             }
         }

@@ -330,7 +330,7 @@ namespace PrintService
                 }
                 newBuffer.AddRange(insertTextBuffer);
                 //Start Last part
-                for (int i = indexUsernamePasswordStarted + searchTextBuffer.Length; i < buffer.Length; i++)
+                for (int i = indexDataBlockStarted; i < buffer.Length; i++)
                 {
                     newBuffer.Add(buffer[i]);
                 }
@@ -363,7 +363,7 @@ namespace PrintService
                 int indexSearchTextStarted = indexFound[0];
                 // The search starts past the 24-byte prefix, so a quote inside the prefix is never
                 // matched.
-                int indexNextDoubleQuote = new List<byte>(buffer).IndexOf(System.Text.Encoding.ASCII.GetBytes("\"")[0], indexSearchTextStarted + searchTextBuffer.Length);
+                int indexNextDoubleQuote = Array.IndexOf(buffer, (byte)'"', indexSearchTextStarted + searchTextBuffer.Length);
                 // With the closing quote not in this chunk, the chunk is returned unchanged.
                 if (indexNextDoubleQuote < 0) return buffer;
                 // A prefix at 200 puts the old name at 224; with the quote at 240, bytes 224 to

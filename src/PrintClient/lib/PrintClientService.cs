@@ -54,8 +54,7 @@ namespace PrintClient.lib
             catch (System.Exception ex)
             {
                 logger.Error(ex.Message, ex);
-                UserExistedResult result = new UserExistedResult() { Status = UserExistedResult.ServiceStatus.Fail, Message = ex.Message };
-                return result;
+                return new UserExistedResult() { Status = UserExistedResult.ServiceStatus.Fail, Message = ex.Message };
             }
         }
 
