@@ -51,7 +51,7 @@ namespace PrintService
         private PrintConfig config = new PrintConfig();
         public bool UseDirectPrint { get; set; } = false;
 
-        public virtual void uploadFile2()
+        public virtual void uploadAfterUserCheck()
         {
         }
 
@@ -149,12 +149,12 @@ namespace PrintService
                 var dialog = MessageBox.Show(manager.GetString("UserExistedErrorMsg"), manager.GetString("Confirmation"), MessageBoxButtons.OKCancel);
                 if (dialog == DialogResult.OK)
                 {
-                    uploadFile2();
+                    uploadAfterUserCheck();
                 }
             }
             else
             {
-                uploadFile2();
+                uploadAfterUserCheck();
             }
         }
 

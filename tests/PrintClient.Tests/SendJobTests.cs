@@ -17,7 +17,7 @@ namespace PrintClient.Tests
     public class SendJobTests
     {
         /// <summary>
-        /// PrintClientWorkFlow35's one part that does not need WPF: uploadFile2 goes on to upload.
+        /// PrintClientWorkFlow35's one part that does not need WPF: uploadAfterUserCheck goes on to upload.
         /// </summary>
         private class PortalWorkFlow : PrintClientWorkFlow
         {
@@ -26,7 +26,7 @@ namespace PrintClient.Tests
             {
             }
 
-            public override void uploadFile2()
+            public override void uploadAfterUserCheck()
             {
                 uploadFile();
             }

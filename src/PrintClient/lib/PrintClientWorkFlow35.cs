@@ -38,8 +38,8 @@ namespace PrintClient.lib {
             base.worker_RunWorkerCompleted(sender, e);
         }
         
-        public override void uploadFile2() {
-            logger.Debug(" *** in uploadfile2 ***");
+        public override void uploadAfterUserCheck() {
+            logger.Debug(" *** in uploadAfterUserCheck ***");
             // Routed through this class's uploadFile, so this path also shows the loading overlay.
             uploadFile();
         }
